@@ -151,8 +151,8 @@ namespace dradatia
 
             // Keys are "prince/" plus the stored file name. If a row has no image, the name is
             // empty and the key is just "prince/". Wait blocks the UI thread until S3 answers.
-            Task.Run(async () => connector.DeleteS3ObjectAsync("prince/" + selectedPrinceCouple.imageAdult)).Wait();
-            Task.Run(async () => connector.DeleteS3ObjectAsync("prince/" + selectedPrinceCouple.imageKids)).Wait();
+            Task.Run(async () => await connector.DeleteS3ObjectAsync("prince/" + selectedPrinceCouple.imageAdult)).Wait();
+            Task.Run(async () => await connector.DeleteS3ObjectAsync("prince/" + selectedPrinceCouple.imageKids)).Wait();
 
             this.dg_princeCouples.ItemsSource = sql.GetPrinceCouples();
         }
@@ -175,6 +175,7 @@ namespace dradatia
         {
             AddGaleryAlbum galeryAlbum = new AddGaleryAlbum();
             galeryAlbum.ShowDialog();
+            this.dg_galeryAlbums.ItemsSource = sql.GetGaleryAlbums();
         }
 
         /// <summary>
