@@ -19,7 +19,7 @@ namespace dradatia
         public MySQL()
         {
             MySqlConnectionStringBuilder mySqlConnectionStringBuilder = new MySqlConnectionStringBuilder();
-            mySqlConnectionStringBuilder.Server = server;
+            mySqlConnectionStringBuilder.Server = Environment.GetEnvironmentVariable("MYSQL_SERVER") ?? server;
             mySqlConnectionStringBuilder.Port = port;
             mySqlConnectionStringBuilder.Database = databasename;
             mySqlConnectionStringBuilder.UserID = username;
