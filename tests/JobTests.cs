@@ -109,8 +109,9 @@ namespace dradatia.Tests
             sql.InsertPrinceCouple(Couple("2022/2023"));
             sql.InsertPrinceCouple(Couple("2023/2024"));
             S3_Connector connector = new S3_Connector();
-            await connector.UploadFileAsync(WriteJpeg(InWork("e.jpg"), 4, 4), "prince/2022-2023e.jpg");
-            await connector.UploadFileAsync(WriteJpeg(InWork("e.jpg"), 4, 4), "prince/2023-2024e.jpg");
+            string image = WriteJpeg(InWork("e.jpg"), 4, 4);
+            await connector.UploadFileAsync(image, "prince/2022-2023e.jpg");
+            await connector.UploadFileAsync(image, "prince/2023-2024e.jpg");
             int id = sql.GetPrinceCouples().Single(c => c.saison == "2022/2023").id;
 
             Assert.True(sql.DeletePrinceCouple(id));
