@@ -145,14 +145,17 @@ namespace dradatia
         {
             S3_Connector connector = new S3_Connector();
             PrinceCouple selectedPrinceCouple = (PrinceCouple)dg_princeCouples.SelectedItem;
-            // The database row is deleted before the images, and the image deletes run whether or
-            // not this returned true.
+            // The database row is deleted before the images, and the image deletes run only when
+            // this returned true, so a row that stays keeps its images.
             bool sqlResult = sql.DeletePrinceCouple(selectedPrinceCouple.id);
 
             // Keys are "prince/" plus the stored file name. If a row has no image, the name is
             // empty and the key is just "prince/". Wait blocks the UI thread until S3 answers.
-            Task.Run(async () => await connector.DeleteS3ObjectAsync("prince/" + selectedPrinceCouple.imageAdult)).Wait();
-            Task.Run(async () => await connector.DeleteS3ObjectAsync("prince/" + selectedPrinceCouple.imageKids)).Wait();
+            if (sqlResult)
+            {
+                Task.Run(async () => await connector.DeleteS3ObjectAsync("prince/" + selectedPrinceCouple.imageAdult)).Wait();
+                Task.Run(async () => await connector.DeleteS3ObjectAsync("prince/" + selectedPrinceCouple.imageKids)).Wait();
+            }
 
             this.dg_princeCouples.ItemsSource = sql.GetPrinceCouples();
         }

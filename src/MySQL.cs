@@ -22,8 +22,8 @@ namespace dradatia
             mySqlConnectionStringBuilder.Server = Environment.GetEnvironmentVariable("MYSQL_SERVER") ?? server;
             mySqlConnectionStringBuilder.Port = port;
             mySqlConnectionStringBuilder.Database = databasename;
-            mySqlConnectionStringBuilder.UserID = username;
-            mySqlConnectionStringBuilder.Password = password;
+            mySqlConnectionStringBuilder.UserID = Environment.GetEnvironmentVariable("MYSQL_USER") ?? username;
+            mySqlConnectionStringBuilder.Password = Environment.GetEnvironmentVariable("MYSQL_PASSWORD") ?? password;
 
             // Only the connection string is built here; nothing connects until a method calls
             // Open.
@@ -31,8 +31,8 @@ namespace dradatia
         }
 
         /// <summary>
-        /// Failures are only written to the console, so callers cannot tell whether the insert
-        /// succeeded.
+        /// Failures are written to the console and thrown on, so no caller reports a failed insert
+        /// as saved.
         /// </summary>
         public void InsertPrinceCouple(PrinceCouple pc)
         {
@@ -93,6 +93,7 @@ namespace dradatia
             {
                 Console.WriteLine("Fehler: " + ex.Message);
                 MySqlConnection.Close();
+                throw;
             }
         }
 
@@ -228,8 +229,7 @@ namespace dradatia
         }
 
         /// <summary>
-        /// Like InsertPrinceCouple, a failed insert is only logged and is not reported to the
-        /// caller.
+        /// Like InsertPrinceCouple, a failed insert is logged and thrown on to the caller.
         /// </summary>
         public void InsertGalery(GaleryAlbum ga)
         {
@@ -266,6 +266,7 @@ namespace dradatia
             {
                 Console.WriteLine("Fehler: " + ex.Message);
                 MySqlConnection.Close();
+                throw;
             }
         }
 

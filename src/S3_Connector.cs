@@ -19,7 +19,8 @@ namespace dradatia
 
         public S3_Connector()
         {
-            s3Client = new AmazonS3Client(AccessKey, Secret, bucketRegion);
+            s3Client = new AmazonS3Client(Environment.GetEnvironmentVariable("AWS_ACCESS_KEY_ID") ?? AccessKey,
+                Environment.GetEnvironmentVariable("AWS_SECRET_ACCESS_KEY") ?? Secret, bucketRegion);
         }
 
         /// <summary>
@@ -50,8 +51,8 @@ namespace dradatia
         }
 
         /// <summary>
-        /// Uploads to keyName in the fixed bucket. Failures are logged only, so the task always
-        /// completes successfully.
+        /// Uploads to keyName in the fixed bucket. Failures are logged and thrown on, so the task
+        /// faults and the caller stops.
         /// </summary>
         public async Task UploadFileAsync(string filePath, string keyName)
         {
@@ -67,10 +68,12 @@ namespace dradatia
             catch (AmazonS3Exception ex)
             {
                 Console.WriteLine("S3-Fehler: " + ex.Message);
+                throw;
             }
             catch (Exception ex)
             {
                 Console.WriteLine("Allgemeiner Fehler: " + ex.Message);
+                throw;
             }
         }
 

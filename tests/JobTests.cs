@@ -95,6 +95,7 @@ namespace dradatia.Tests
             couple.imageAdult = "2023-2024e.jpg";
             new MySQL().InsertPrinceCouple(couple);
 
+            await Assert.ThrowsAnyAsync<Exception>(() => new S3_Connector().UploadFileAsync(InWork("fehlt.jpg"), "prince/2023-2024k.jpg"));
             Assert.Equal(new Size(1125, 750), ImageSize(scaled));
             Assert.Equal(new Size(1125, 750), await StoredImageSizeAsync("prince/2023-2024e.jpg"));
             PrinceCouple stored = Assert.Single(new MySQL().GetPrinceCouples());
