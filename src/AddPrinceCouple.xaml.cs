@@ -34,12 +34,9 @@ namespace dradatia
         private void btn_searchAdult_Click(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.OpenFileDialog openFileDialog = new System.Windows.Forms.OpenFileDialog();
-            var result = openFileDialog.ShowDialog();
-
-            if (result == System.Windows.Forms.DialogResult.OK)
+            if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                string filePath = openFileDialog.FileName;
-                string[] parts = filePath.Split("\\");
+                string[] parts = openFileDialog.FileName.Split("\\");
                 lbl_imageAdult.Content = parts[parts.Length - 1];
                 btn_searchAdult.Tag = openFileDialog.FileName;
             }
@@ -48,12 +45,9 @@ namespace dradatia
         private void btn_searchKids_Click(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.OpenFileDialog openFileDialog = new System.Windows.Forms.OpenFileDialog();
-            var result = openFileDialog.ShowDialog();
-
-            if (result == System.Windows.Forms.DialogResult.OK)
+            if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                string filePath = openFileDialog.FileName;
-                string[] parts = filePath.Split("\\");
+                string[] parts = openFileDialog.FileName.Split("\\");
                 lbl_imageKids.Content = parts[parts.Length - 1];
                 btn_searchKids.Tag = openFileDialog.FileName;
             }

@@ -37,7 +37,7 @@ namespace dradatia
                     Key = objectKey
                 };
 
-                var response = await s3Client.DeleteObjectAsync(deleteRequest);
+                await s3Client.DeleteObjectAsync(deleteRequest);
                 Console.WriteLine("Erfolgreich gelöscht: " + objectKey);
             }
             catch (AmazonS3Exception ex)
